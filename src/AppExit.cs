@@ -1,0 +1,47 @@
+using UnityEngine;
+
+/// <summary>
+/// Calls the vendor exit on back, home or menu keys and tracks pause and focus changes.
+/// </summary>
+public class AppExit : MonoBehaviour {
+
+    bool isPause = false;
+    bool isFocus = false;
+    void OnEnable() {
+    }
+    // Update is called once per frame
+    void Update () {
+
+        // GetKey is true on every held frame, so the exit call repeats while the key stays down.
+        if (Input.GetKey (KeyCode.Escape) || Input.GetKey (KeyCode.Home) || Input.GetKey (KeyCode.Menu)) {
+            
+            VivoAdAndroid.ExitvivoPay ();
+
+            Debug.Log ("KeyCode.Escape事件");
+        }
+    }
+
+    void OnApplicationPause () {
+        if (isPause == true) {
+            isFocus = true;
+        }
+
+        isPause = true;
+    }
+
+    void OnApplicationQuit () {
+    }
+
+    void OnDestroy () {
+    }
+
+    void OnApplicationFocus () {
+        if (isFocus == true) {
+            isPause = false;
+            isFocus = false;
+        }
+        if (isPause == true) {
+            isFocus = true;
+        }
+    }
+}
