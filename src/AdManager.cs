@@ -74,10 +74,60 @@ public class AdManager : MonoBehaviour
 
     private void OnEnable()
     {
+        MoPubManager.OnSdkInitializedEvent += OnSdkInitializedEvent;
+        MoPubManager.OnConsentStatusChangedEvent += OnConsentStatusChangedEvent;
+        MoPubManager.OnConsentDialogLoadedEvent += OnConsentDialogLoadedEvent;
+        MoPubManager.OnConsentDialogFailedEvent += OnConsentDialogFailedEvent;
+        MoPubManager.OnConsentDialogShownEvent += OnConsentDialogShownEvent;
+        MoPubManager.OnAdLoadedEvent += OnAdLoadedEvent;
+        MoPubManager.OnAdFailedEvent += OnAdFailedEvent;
+        MoPubManager.OnAdClickedEvent += OnAdClickedEvent;
+        MoPubManager.OnAdExpandedEvent += OnAdExpandedEvent;
+        MoPubManager.OnAdCollapsedEvent += OnAdCollapsedEvent;
+        MoPubManager.OnInterstitialLoadedEvent += OnInterstitialLoadedEvent;
+        MoPubManager.OnInterstitialFailedEvent += OnInterstitialFailedEvent;
+        MoPubManager.OnInterstitialShownEvent += OnInterstitialShownEvent;
+        MoPubManager.OnInterstitialClickedEvent += OnInterstitialClickedEvent;
+        MoPubManager.OnInterstitialDismissedEvent += OnInterstitialDismissedEvent;
+        MoPubManager.OnInterstitialExpiredEvent += OnInterstitialExpiredEvent;
+        MoPubManager.OnRewardedVideoLoadedEvent += OnRewardedVideoLoadedEvent;
+        MoPubManager.OnRewardedVideoFailedEvent += OnRewardedVideoFailedEvent;
+        MoPubManager.OnRewardedVideoExpiredEvent += OnRewardedVideoExpiredEvent;
+        MoPubManager.OnRewardedVideoShownEvent += OnRewardedVideoShownEvent;
+        MoPubManager.OnRewardedVideoClickedEvent += OnRewardedVideoClickedEvent;
+        MoPubManager.OnRewardedVideoFailedToPlayEvent += OnRewardedVideoFailedToPlayEvent;
+        MoPubManager.OnRewardedVideoReceivedRewardEvent += OnRewardedVideoReceivedRewardEvent;
+        MoPubManager.OnRewardedVideoClosedEvent += OnRewardedVideoClosedEvent;
+        MoPubManager.OnRewardedVideoLeavingApplicationEvent += OnRewardedVideoLeavingApplicationEvent;
     }
 
     private void OnDisable()
     {
+        MoPubManager.OnSdkInitializedEvent -= OnSdkInitializedEvent;
+        MoPubManager.OnConsentStatusChangedEvent -= OnConsentStatusChangedEvent;
+        MoPubManager.OnConsentDialogLoadedEvent -= OnConsentDialogLoadedEvent;
+        MoPubManager.OnConsentDialogFailedEvent -= OnConsentDialogFailedEvent;
+        MoPubManager.OnConsentDialogShownEvent -= OnConsentDialogShownEvent;
+        MoPubManager.OnAdLoadedEvent -= OnAdLoadedEvent;
+        MoPubManager.OnAdFailedEvent -= OnAdFailedEvent;
+        MoPubManager.OnAdClickedEvent -= OnAdClickedEvent;
+        MoPubManager.OnAdExpandedEvent -= OnAdExpandedEvent;
+        MoPubManager.OnAdCollapsedEvent -= OnAdCollapsedEvent;
+        MoPubManager.OnInterstitialLoadedEvent -= OnInterstitialLoadedEvent;
+        MoPubManager.OnInterstitialFailedEvent -= OnInterstitialFailedEvent;
+        MoPubManager.OnInterstitialShownEvent -= OnInterstitialShownEvent;
+        MoPubManager.OnInterstitialClickedEvent -= OnInterstitialClickedEvent;
+        MoPubManager.OnInterstitialDismissedEvent -= OnInterstitialDismissedEvent;
+        MoPubManager.OnInterstitialExpiredEvent -= OnInterstitialExpiredEvent;
+        MoPubManager.OnRewardedVideoLoadedEvent -= OnRewardedVideoLoadedEvent;
+        MoPubManager.OnRewardedVideoFailedEvent -= OnRewardedVideoFailedEvent;
+        MoPubManager.OnRewardedVideoExpiredEvent -= OnRewardedVideoExpiredEvent;
+        MoPubManager.OnRewardedVideoShownEvent -= OnRewardedVideoShownEvent;
+        MoPubManager.OnRewardedVideoClickedEvent -= OnRewardedVideoClickedEvent;
+        MoPubManager.OnRewardedVideoFailedToPlayEvent -= OnRewardedVideoFailedToPlayEvent;
+        MoPubManager.OnRewardedVideoReceivedRewardEvent -= OnRewardedVideoReceivedRewardEvent;
+        MoPubManager.OnRewardedVideoClosedEvent -= OnRewardedVideoClosedEvent;
+        MoPubManager.OnRewardedVideoLeavingApplicationEvent -= OnRewardedVideoLeavingApplicationEvent;
     }
     void Start()
     {        
@@ -85,6 +135,7 @@ public class AdManager : MonoBehaviour
 
         adUnitIdObj = new MoPubBase.SdkConfiguration();
         adUnitIdObj.AdUnitId = _interstitialAdUnits[0];
+        MoPubAndroid.InitializeSdk(adUnitIdObj);
         // Resets the static cooldown to 30 s, dropping any growth still held in the static field.
         interstitialCooldown = 30f;
     }
@@ -363,6 +414,7 @@ public class AdManager : MonoBehaviour
             Debug.Log("************ SHOWING REWARDED*************");
             
             rewardedOpened = true;
+            MoPubAndroid.ShowRewardedVideo(_rewardedVideoAdUnits[0]);
 
         }
         else {
@@ -395,6 +447,7 @@ public class AdManager : MonoBehaviour
         if (_interstitialAvailable) {
 
             Debug.Log("Do SHOW ADS");
+            MoPubAndroid.ShowInterstitialAd(_interstitialAdUnits[0]);
 
             // Each shown interstitial lengthens the next wait. With adIntervalChange = 10 the
             // waits run 30, 40, 50 s. With the default 0 they stay at 30 s.
@@ -459,6 +512,8 @@ public class AdManager : MonoBehaviour
             return;
         }
 
+        MoPubAndroid.RequestRewardedVideo(_rewardedVideoAdUnits[0]);
+
     }
 
     public void RequestBanner()
@@ -466,7 +521,10 @@ public class AdManager : MonoBehaviour
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             Invoke("RequestBanner", 10f);
+            return;
         }
+
+        MoPubAndroid.CreateBanner(_bannerAdUnits[0]);
     }   
 
     private void UpdateConsentValues()

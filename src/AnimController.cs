@@ -1,10 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
-using DG.Tweening;
 using RootMotion.FinalIK;
 using UnityEngine;
 using DataScripts;
-using GameHandlers;
 using LevelsVisuals;
 
 /// <summary>

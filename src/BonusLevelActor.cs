@@ -1,4 +1,3 @@
-using GameHandlers;
 using UnityEngine;
 
 /// <summary>

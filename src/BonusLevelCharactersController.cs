@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 using DataScripts;
-using GamePlaySystem;
 using GameUI;
 using LevelsVisuals;
-using ToolScripts.EventBus;
-using Tutorial;
-using UIExtensions;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;

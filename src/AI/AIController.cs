@@ -5,7 +5,6 @@ using ToolScripts.Extentions;
 using UnityEngine;
 using System.Collections;
 using Anims;
-using CandySpace;
 using ToolScripts.ColliderBridge;
 
 namespace AI

@@ -1,0 +1,11 @@
+namespace DataScripts
+{
+    /// <summary>
+    /// Normal is 0, so a level read from data without a type is a normal level.
+    /// </summary>
+    public enum LevelType
+    {
+        Normal,
+        BonusLevel
+    }
+}

@@ -1,0 +1,16 @@
+namespace ToolScripts
+{
+    public enum LoopType
+    {
+        Once,
+        Loop,
+        PingPong
+    }
+
+    public enum AnimationType
+    {
+        Move,
+        Rotate,
+        Scale
+    }
+}

@@ -1,0 +1,19 @@
+// Plain stand-in for UnityEngine.Assertions (Assert.IsTrue throws when the condition is false).
+using System;
+
+namespace UnityEngine.Assertions
+{
+    public class AssertionException : Exception
+    {
+        public AssertionException(string message) : base(message) { }
+    }
+
+    public static class Assert
+    {
+        public static void IsTrue(bool condition, string message = null)
+        {
+            if (!condition)
+                throw new AssertionException(message ?? "Assertion failed: value was false.");
+        }
+    }
+}
