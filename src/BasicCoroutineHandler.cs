@@ -57,7 +57,7 @@ public class BasicCoroutineHandler : MonoBehaviour
     }
     public void WaitUntil(CustomWaitDelegate callback, Action onCompletedCallback = null)
     {
-        StartCoroutine(UpdateWhile(time => callback(), () => { onCompletedCallback?.Invoke(); }));
+        StartCoroutine(UpdateWhile(time => !callback(), () => { onCompletedCallback?.Invoke(); }));
     }
     public void UpdateForSeconds(float sec, Action<float> callback, Action onCompletedCallback = null)
     {

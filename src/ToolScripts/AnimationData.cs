@@ -228,7 +228,8 @@ namespace ToolScripts
                     _animState = AnimState.Running;
                     break;
                 case AnimState.Finished:
-                    // Holds the end pose for delayOnFinish, then goes back to the start state.
+                    // Holds the end pose for delayOnFinish, then runs back to 0 (ping-pong) or goes
+                    // back to the start state.
                     if (_currentDelayTime < delayOnFinish)
                     {
                         _currentDelayTime += timeDelta;
@@ -237,7 +238,7 @@ namespace ToolScripts
                     }
 
                     _currentDelayTime = 0;
-                    _animState = AnimState.Started;
+                    _animState = destAnimTime != 0 ? AnimState.Started : AnimState.Running;
                     break;
                 default:
                     _animTime += timeDelta * (destAnimTime != 0 ? 1 : -1);
