@@ -145,7 +145,7 @@ namespace Play
                     var offset = collider.transform.position - actor.transform.position;
                     float ahead = Vector3.Dot(offset, stage.transform.forward);
                     float side = Vector3.Dot(offset, stage.transform.right);
-                    if (ahead > -0.5f && ahead < 3.5f && Mathf.Abs(side) < 2.5f && Mathf.Abs(offset.y) < 3f)
+                    if (ahead > 1.2f && ahead < 3.5f && Mathf.Abs(side) < 2.5f && Mathf.Abs(offset.y) < 3f)
                         return false;
                 }
 

@@ -63,7 +63,7 @@ namespace Play
             scene.gamePlayManager.player = scene.player;
             for (int i = 0; i < 3; i++)
             {
-                var ai = Actor<AIController>(scene.root, "AI " + (i + 1), new[] { -1.5f, 1.5f, 2.5f }[i], 2);
+                var ai = Actor<AIController>(scene.root, "AI " + (i + 1), new[] { -1f, 1f, 0.5f }[i], 2);
                 // The store's shirts are colours too, so no opponent may wear the player's.
                 ai.colors = new List<Texture>(shirts) { Texture("red"), Texture("blue") };
                 ai.skins = new List<Texture> { Texture("skin a"), Texture("skin b"), Texture("skin c"), Texture("skin d") };
@@ -279,10 +279,10 @@ namespace Play
         {
             var stage = Stage(prefabs, "Hammer Stage", id, 12f, (0f, MoveType.run));
             var hammer = Box(stage.gameObject, "Hammer", "Obstacle", new Vector3(-4, 1, 7), new Vector3(1, 2, 1));
-            stage.obstacleAnimation = Tween(hammer, LoopType.PingPong, AnimationType.Move, new Vector3(-4, 1, 7), new Vector3(4, 1, 7), 0.5f);
-            var point = Box(stage.gameObject, "Decision Point", "AiDecisionPoint", new Vector3(0, 1, 3.5f), new Vector3(6, 2, 2), true)
+            stage.obstacleAnimation = Tween(hammer, LoopType.PingPong, AnimationType.Move, new Vector3(-4, 1, 7), new Vector3(4, 1, 7), 1f);
+            var point = Box(stage.gameObject, "Decision Point", "AiDecisionPoint", new Vector3(0, 1, 3.5f), new Vector3(6, 2, 1), true)
                 .AddComponent<AiDecisionPoint>();
-            point.properTimeIntervalToMove = new List<Vector2> { new Vector2(0.6f, 0.8f), new Vector2(-0.4f, -0.2f) };
+            point.properTimeIntervalToMove = new List<Vector2> { new Vector2(0.15f, 0.65f), new Vector2(-0.85f, -0.35f) };
             point.actorCanWaitHere = true;
             return stage;
         }
@@ -300,11 +300,11 @@ namespace Play
             rope.tag = "Swing";
             rope.transform.localPosition = new Vector3(0, -2.5f, 0);
             var capsule = rope.AddComponent<CapsuleCollider>();
-            capsule.radius = 1f;
+            capsule.radius = 1.5f;
             capsule.height = 3f;
             Box(stage.gameObject, "Landing", "Ground", new Vector3(0, 0.1f, 12.5f), new Vector3(6, 1, 5));
             // One point to jump on, one on the rope's forward swing to let go.
-            foreach (var (z, window) in new[] { (5f, new Vector2(0.25f, 0.4f)), (8.5f, new Vector2(0.85f, 1f)) })
+            foreach (var (z, window) in new[] { (4.5f, new Vector2(0.25f, 0.4f)), (8.5f, new Vector2(0.85f, 1f)) })
             {
                 var point = Box(stage.gameObject, "Decision Point", "AiDecisionPoint", new Vector3(0, 1.5f, z), new Vector3(6, 3, 1), true)
                     .AddComponent<AiDecisionPoint>();

@@ -50,6 +50,14 @@ public class GameManager : MonoBehaviour
         Instance = this;
     }
 
+    private void Start()
+    {
+        if (GameUI.UiManager.Instance)
+        {
+            GameUI.UiManager.Instance.Initialize();
+        }
+    }
+
     private void Update()
     {
         onUpdate?.Invoke();

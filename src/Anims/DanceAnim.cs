@@ -1,37 +1,19 @@
-using System.Collections;
-using UnityEngine;
-
 namespace Anims
 {
     /// <summary>
-    /// Finish dance (AnimController sets DanceId): stands still, fades its layer in and is ready
-    /// after startDuration.
+    /// Finish dance (AnimController sets DanceId): a run that stands still.
     /// </summary>
-    public class DanceAnim : AnimationBase
+    public class DanceAnim : RunAnim
     {
-        private Coroutine _waitStart;
-
         public override void StartAnim()
         {
-            isReady = false;
-            StopAllCoroutines();
             Stop();
-            StartCoroutine(ChangeAnim());
-            _waitStart = StartCoroutine(WaitStart());
-        }
-
-        private IEnumerator WaitStart()
-        {
-            yield return new WaitForSeconds(startDuration);
-            isReady = true;
+            base.StartAnim();
         }
 
         public override void EndAnim(bool resetForward)
         {
-            isReady = false;
-            if (_waitStart != null)
-                StopCoroutine(_waitStart);
-            Stop();
+            base.EndAnim(true);
         }
     }
 }
