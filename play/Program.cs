@@ -44,23 +44,51 @@ namespace Play
                 };
             }
 
-            Engine.Step();
+            _ui = scene.uiManager;
+            Step();
             Click("Play", () => scene.uiManager.mainMenuUi.PlayButtonClicked());
             if (!user.PlayUntil(() => scene.uiManager.levelCompletedUi.gameObject.activeSelf))
                 return;
             // Reads the results for a while before going on.
-            Engine.Run(20f);
+            Run(20f);
             Click("Continue", () => scene.uiManager.levelCompletedUi.ContinueButtonClicked());
             if (GamePlayManager.Instance.CurrentLevel.levelType == LevelType.BonusLevel)
             {
                 if (!user.PlayUntil(() => scene.uiManager.bonusCompletedUi.gameObject.activeSelf))
                     return;
-                Engine.Run(1f);
+                Run(1f);
                 Click("Continue", () => scene.uiManager.bonusCompletedUi.ContinueButtonClicked());
             }
 
-            Engine.Run(0.5f);
+            Run(0.5f);
             Console.WriteLine($"[start] done at {Time.time:0.00} s, gold {GameManager.Instance.GoldCount}, season {SeasonManager.CurrentSeason}");
+        }
+
+        static UiManager _ui;
+        static string _panel;
+
+        /// <summary>
+        /// One frame; says which panel the screen shows when that changes.
+        /// </summary>
+        static void Step()
+        {
+            Engine.Step();
+            string shown = null;
+            foreach (Transform child in _ui.transform)
+            {
+                if (child.gameObject.activeSelf && child.GetComponent<UiPanelBase>())
+                    shown = child.name;
+            }
+
+            if (shown != _panel)
+                Console.WriteLine($"[start] panel: {shown}");
+            _panel = shown;
+        }
+
+        static void Run(float seconds)
+        {
+            for (int i = 0; i < Mathf.RoundToInt(seconds / Time.deltaTime); i++)
+                Step();
         }
 
         static void Click(string button, Action click)
@@ -90,11 +118,11 @@ namespace Play
                     }
 
                     Hold(GamePlayManager.Instance.isGameStarted && WantsToRun());
-                    Engine.Step();
+                    Step();
                 }
 
                 Hold(false);
-                Engine.Step();
+                Step();
                 return true;
             }
 

@@ -18,10 +18,10 @@ public class RampData : ScriptableObject
     public List<PointData> movePoints = new List<PointData>();
 
     /// <summary>
-    /// Copies each point, so clearing or changing the recorded list later leaves this data as is.
+    /// Copies the list, so clearing the recorded list later leaves this data as is.
     /// </summary>
     public void UpdateMovePoints(List<PointData> points)
     {
-        movePoints = points.ConvertAll(p => new PointData(p.point, p.state));
+        movePoints = new List<PointData>(points);
     }
 }

@@ -25,16 +25,12 @@ namespace ToolScripts.Explosion3D
         public GameObject GetObjectFromPool(int unit)
         {
             List<GameObject> pooled = _pooled[unit];
-            while (pooled.Count > 0)
+            if (pooled.Count > 0)
             {
                 GameObject obj = pooled[pooled.Count - 1];
                 pooled.RemoveAt(pooled.Count - 1);
-                // Copies destroyed while pooled are dropped.
-                if (obj)
-                {
-                    obj.SetActive(true);
-                    return obj;
-                }
+                obj.SetActive(true);
+                return obj;
             }
 
             GameObject copy = Object.Instantiate(_units[unit]);
@@ -49,24 +45,10 @@ namespace ToolScripts.Explosion3D
             return copy;
         }
 
-        /// <summary>
-        /// An object that no unit of this pool spawned is destroyed instead of kept.
-        /// </summary>
         public void AddObjectToPool(GameObject obj)
         {
             obj.SetActive(false);
-            PoolObjectFlag flag = obj.GetComponent<PoolObjectFlag>();
-            int unit = flag ? _units.IndexOf(flag.Spawner) : -1;
-            if (unit < 0)
-            {
-                Object.Destroy(obj);
-                return;
-            }
-
-            if (!_pooled[unit].Contains(obj))
-            {
-                _pooled[unit].Add(obj);
-            }
+            _pooled[_units.IndexOf(obj.GetComponent<PoolObjectFlag>().Spawner)].Add(obj);
         }
     }
 }
