@@ -31,27 +31,15 @@ public static class MoPubManager
 
     public static void RaiseSdkInitialized(string adUnitId) => OnSdkInitializedEvent?.Invoke(adUnitId);
     public static void RaiseConsentStatusChanged(MoPubBase.Consent.Status oldStatus, MoPubBase.Consent.Status newStatus, bool canCollectPersonalInfo) => OnConsentStatusChangedEvent?.Invoke(oldStatus, newStatus, canCollectPersonalInfo);
-    public static void RaiseConsentDialogLoaded() => OnConsentDialogLoadedEvent?.Invoke();
-    public static void RaiseConsentDialogFailed(string error) => OnConsentDialogFailedEvent?.Invoke(error);
-    public static void RaiseConsentDialogShown() => OnConsentDialogShownEvent?.Invoke();
     public static void RaiseAdLoaded(string adUnitId, float height) => OnAdLoadedEvent?.Invoke(adUnitId, height);
     public static void RaiseAdFailed(string adUnitId, string error) => OnAdFailedEvent?.Invoke(adUnitId, error);
-    public static void RaiseAdClicked(string adUnitId) => OnAdClickedEvent?.Invoke(adUnitId);
-    public static void RaiseAdExpanded(string adUnitId) => OnAdExpandedEvent?.Invoke(adUnitId);
-    public static void RaiseAdCollapsed(string adUnitId) => OnAdCollapsedEvent?.Invoke(adUnitId);
     public static void RaiseInterstitialLoaded(string adUnitId) => OnInterstitialLoadedEvent?.Invoke(adUnitId);
-    public static void RaiseInterstitialFailed(string adUnitId, string error) => OnInterstitialFailedEvent?.Invoke(adUnitId, error);
     public static void RaiseInterstitialShown(string adUnitId) => OnInterstitialShownEvent?.Invoke(adUnitId);
     public static void RaiseInterstitialClicked(string adUnitId) => OnInterstitialClickedEvent?.Invoke(adUnitId);
     public static void RaiseInterstitialDismissed(string adUnitId) => OnInterstitialDismissedEvent?.Invoke(adUnitId);
-    public static void RaiseInterstitialExpired(string adUnitId) => OnInterstitialExpiredEvent?.Invoke(adUnitId);
     public static void RaiseRewardedVideoLoaded(string adUnitId) => OnRewardedVideoLoadedEvent?.Invoke(adUnitId);
-    public static void RaiseRewardedVideoFailed(string adUnitId, string error) => OnRewardedVideoFailedEvent?.Invoke(adUnitId, error);
-    public static void RaiseRewardedVideoExpired(string adUnitId) => OnRewardedVideoExpiredEvent?.Invoke(adUnitId);
     public static void RaiseRewardedVideoShown(string adUnitId) => OnRewardedVideoShownEvent?.Invoke(adUnitId);
     public static void RaiseRewardedVideoClicked(string adUnitId) => OnRewardedVideoClickedEvent?.Invoke(adUnitId);
-    public static void RaiseRewardedVideoFailedToPlay(string adUnitId, string error) => OnRewardedVideoFailedToPlayEvent?.Invoke(adUnitId, error);
     public static void RaiseRewardedVideoReceivedReward(string adUnitId, string label, float amount) => OnRewardedVideoReceivedRewardEvent?.Invoke(adUnitId, label, amount);
     public static void RaiseRewardedVideoClosed(string adUnitId) => OnRewardedVideoClosedEvent?.Invoke(adUnitId);
-    public static void RaiseRewardedVideoLeavingApplication(string adUnitId) => OnRewardedVideoLeavingApplicationEvent?.Invoke(adUnitId);
 }

@@ -15,18 +15,14 @@ namespace UnityEngine
         public float speed = 1f;
 
         public Vector3 deltaPosition => Vector3.zero;
-        public Quaternion deltaRotation => Quaternion.identity;
 
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
 
         public void SetBool(string name, bool value) => bools[name] = value;
-        public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
 
         public void SetTrigger(string name) => triggers.Add(name);
-        public void ResetTrigger(string name) => triggers.Remove(name);
         /// <summary>Stand-in only: whether a trigger is set and not reset (no state machine consumes it).</summary>
-        public bool IsTriggerSet(string name) => triggers.Contains(name);
 
         /// <summary>Layer 0 weighs 1 and every other layer 0 until set.</summary>
         public float GetLayerWeight(int layerIndex) => weights.TryGetValue(layerIndex, out var w) ? w : layerIndex == 0 ? 1f : 0f;

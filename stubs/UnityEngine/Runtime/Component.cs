@@ -68,8 +68,6 @@ namespace UnityEngine
         [NonSerialized] internal bool awoken, live, started;
         [NonSerialized] internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null)

@@ -18,8 +18,6 @@ namespace UnityEngine
             set => _name = value;
         }
 
-        public int GetInstanceID() => instanceId;
-
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
 
         public static implicit operator bool(Object o) => !IsNull(o);
@@ -54,8 +52,6 @@ namespace UnityEngine
             else
                 Engine.DestroyLater(obj, t);
         }
-
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target) { }
 

@@ -226,11 +226,9 @@ namespace UnityEngine
         [NonSerialized] public Vector3 angularVelocity;
         public float mass = 1f;
         public float drag;
-        public float angularDrag = 0.05f;
         public bool isKinematic;
         public bool useGravity = true;
         [NonSerialized] Vector3 _force, _acceleration, _impulse, _velocityChange;
-        [NonSerialized] bool _sleeping;
 
         public Vector3 position
         {
@@ -255,18 +253,13 @@ namespace UnityEngine
                 case ForceMode.Impulse: _impulse += force; break;
                 default: _velocityChange += force; break;
             }
-            _sleeping = false;
         }
 
         public void MovePosition(Vector3 position) => transform.position = position;
 
         public void MoveRotation(Quaternion rotation) => transform.rotation = rotation;
 
-        public void WakeUp() => _sleeping = false;
-
-        public void Sleep() => _sleeping = true;
-
-        public bool IsSleeping() => _sleeping;
+        public void WakeUp() { }
 
         internal void Integrate(float dt)
         {

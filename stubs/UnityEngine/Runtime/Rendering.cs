@@ -57,7 +57,6 @@ namespace UnityEngine
         public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : Color.white;
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out var f) ? f : 0f;
-        public bool HasProperty(string name) => textures.ContainsKey(name) || colors.ContainsKey(name) || floats.ContainsKey(name);
     }
 
     public class Renderer : Component
@@ -104,9 +103,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f;
-        public bool orthographic;
-        public float orthographicSize = 5f;
 
         public static Camera main
         {
@@ -123,7 +119,6 @@ namespace UnityEngine
     public class Canvas : Behaviour
     {
         public RenderMode renderMode;
-        public Camera worldCamera;
     }
 }
 

@@ -9,11 +9,8 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float deltaTime => Engine.FrameSeconds * timeScale;
         public static float unscaledDeltaTime => Engine.FrameSeconds;
-        public static float fixedUnscaledDeltaTime => Engine.FrameSeconds;
         public static float time => (float)_time;
-        public static float unscaledTime => (float)_realTime;
         public static float realtimeSinceStartup => (float)_realTime;
-        public static float timeSinceLevelLoad => (float)_time;
         public static int frameCount { get; internal set; }
     }
 }

@@ -102,8 +102,6 @@ namespace UnityEngine
 
         public Transform GetChild(int index) => _children[index];
 
-        public int GetSiblingIndex() => _parent == null ? 0 : _parent._children.IndexOf(this);
-
         public bool IsChildOf(Transform parent)
         {
             for (var t = this; t != null; t = t._parent)
@@ -149,21 +147,6 @@ namespace UnityEngine
             p = Quaternion.Inverse(_localRotation) * (p - _localPosition);
             return new Vector3(Div(p.x, _localScale.x), Div(p.y, _localScale.y), Div(p.z, _localScale.z));
         }
-
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-
-        public void Translate(Vector3 translation) => position += rotation * translation;
-
-        public void LookAt(Vector3 worldPosition)
-        {
-            var dir = worldPosition - position;
-            if (dir.sqrMagnitude > 0f)
-                rotation = Quaternion.LookRotation(dir);
-        }
-
-        public void LookAt(Transform target) => LookAt(target.position);
     }
 
     public class RectTransform : Transform

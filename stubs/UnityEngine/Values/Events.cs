@@ -15,7 +15,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => _listeners.Add(call);
         public void RemoveListener(UnityAction call) => _listeners.RemoveAll(l => l == call);
-        public void RemoveAllListeners() => _listeners.Clear();
 
         /// <summary>Calls the listeners present when it starts, in the order added.</summary>
         public void Invoke()
@@ -32,7 +31,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction<T0> call) => _listeners.Add(call);
         public void RemoveListener(UnityAction<T0> call) => _listeners.RemoveAll(l => l == call);
-        public void RemoveAllListeners() => _listeners.Clear();
 
         /// <summary>Calls the listeners present when it starts, in the order added.</summary>
         public void Invoke(T0 arg0)

@@ -17,7 +17,6 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) => Up.Contains(key);
 
         public static bool GetMouseButton(int button) => GetKey(MouseKey(button));
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(MouseKey(button));
         public static bool GetMouseButtonUp(int button) => GetKeyUp(MouseKey(button));
 
         /// <summary>Host: press (true) or release (false) a key; down/up show in the next frame.</summary>
