@@ -188,7 +188,7 @@ namespace UnityEngine
         {
             foreach (var c in components.ToArray())
                 if (c is MonoBehaviour mb && !mb.destroyed)
-                    Engine.CallByName(mb, methodName, value);
+                    Engine.CallMessage(mb, methodName, value);
         }
     }
 }
