@@ -136,8 +136,9 @@ public class AdManager : MonoBehaviour
         adUnitIdObj = new MoPubBase.SdkConfiguration();
         adUnitIdObj.AdUnitId = _interstitialAdUnits[0];
         MoPubAndroid.InitializeSdk(adUnitIdObj);
-        // Resets the static cooldown to 30 s, dropping any growth still held in the static field.
-        interstitialCooldown = 30f;
+        // Resets the static cooldown to the remote value, dropping any growth still held in the
+        // static field.
+        interstitialCooldown = FirebaseController.InterstitialCooldown;
     }
 
     private void SdkInitialized() {
@@ -449,8 +450,8 @@ public class AdManager : MonoBehaviour
             Debug.Log("Do SHOW ADS");
             MoPubAndroid.ShowInterstitialAd(_interstitialAdUnits[0]);
 
-            // Each shown interstitial lengthens the next wait. With adIntervalChange = 10 the
-            // waits run 30, 40, 50 s. With the default 0 they stay at 30 s.
+            // Each shown interstitial lengthens the next wait. From the remote default of 30 s,
+            // adIntervalChange = 10 makes the waits run 30, 40, 50 s; the default 0 keeps them.
             interstitialCooldown += adIntervalChange;
         }
         else

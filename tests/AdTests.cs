@@ -27,6 +27,7 @@ public class AdTests
     {
         var go = new GameObject("ads");
         go.SetActive(false);
+        go.AddComponent<FirebaseController>();
         var ads = go.AddComponent<AdManager>();
         var bg = new GameObject("bg");
         bg.transform.SetParent(go.transform);
@@ -45,11 +46,12 @@ public class AdTests
     [Fact]
     public void InterstitialWaitsForCooldownThenShowsAndRestartsIt()
     {
+        PlayerPrefs.SetInt("InterstitialCooldown", 5);
         var ads = Ads();
         int closed = 0, shownBeforeClose = 0;
         ads.showInterstitial(() => closed++);
         Assert.Equal((1, 0), (closed, Count("TrackInterstitialsShown")));
-        Engine.Run(30);
+        Engine.Run(5);
         ads.showInterstitial(() => { closed++; shownBeforeClose = Count("TrackInterstitialsShown"); });
         RaiseInterstitialDismissed(Inter);
         Assert.Equal((2, 1), (closed, shownBeforeClose));

@@ -11,11 +11,9 @@ using ToolScripts;
 using UnityEngine;
 using Xunit;
 
-public class RaceTests : IDisposable
+public class RaceTests
 {
-    readonly float _minRate = AIController.MinAiMistakeRate;
     public RaceTests() => Engine.Reset();
-    public void Dispose() => AIController.MinAiMistakeRate = _minRate;
 
     internal static T F<T>(object o, string name) =>
         (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
@@ -38,7 +36,7 @@ public class RaceTests : IDisposable
     {
         PlayerPrefs.SetInt("UseFormerAiSystem", former);
         PlayerPrefs.SetInt("AiStartValue", 100);
-        AIController.MinAiMistakeRate = 0;
+        PlayerPrefs.SetFloat("MinAiMistakeRate", 0);
         var ai = Start().ais[0];
         var stage = ai.CurrentStage;
         GamePlayManager.Instance.StartGame();
@@ -66,12 +64,19 @@ public class RaceTests : IDisposable
     public void MistakeRatesFollowAiPowerAndHalveOnFailure()
     {
         PlayerPrefs.SetInt("AiStartValue", 50);
+        PlayerPrefs.SetFloat("DefaultAiMistakeRate", 0.2f);
+        PlayerPrefs.SetFloat("MinAiMistakeRate", 0.3f);
         var ai = Start().ais[0];
-        Assert.Equal(0.5f * AIController.DefaultAiMistakeRate + _minRate, F<float>(ai, "_aiMistakeRate"), 5);
-        Assert.Equal(0.5f, F<float>(ai, "_formerAiMistakeRate"), 5);
+        var rates = () => (Math.Round(F<float>(ai, "_aiMistakeRate"), 5), Math.Round(F<float>(ai, "_formerAiMistakeRate"), 5));
+        Assert.Equal((0.4, 0.5), rates()); // (1 - 0.5) * 0.2 + 0.3
         ai.Fail(Vector3.up);
-        Assert.Equal((0.5f * AIController.DefaultAiMistakeRate + _minRate) / 2, F<float>(ai, "_aiMistakeRate"), 5);
-        Assert.Equal(0.25f, F<float>(ai, "_formerAiMistakeRate"), 5);
+        Assert.Equal((0.2, 0.25), rates());
+        Engine.Run(2f);
+        var stage = ai.CurrentStage;
+        ai.transform.position = stage.StartPosition + stage.transform.forward * stage.length;
+        ai.Move(stage.EvaluateMovementVector(ai));
+        Assert.NotSame(stage, ai.CurrentStage);
+        Assert.Equal((0.4, 0.5), rates()); // a completed stage restores them
     }
 
     [Fact]

@@ -64,9 +64,10 @@ namespace AI
                 _waitingObstacle = false;
             };
 
-            // Chance of a mistake per decision point. AiPower 50 gives (1 - 0.5) * 0.1 + 0.1 =
-            // 0.15, and AiPower 100 gives the floor of 0.1.
-            _aiMistakeRate = (1 - GamePlayManager.AiPower / 100f) * DefaultAiMistakeRate + MinAiMistakeRate;
+            // Chance of a mistake per decision point, from the remote rates. With their defaults
+            // (0.1 and 0.2), AiPower 50 gives (1 - 0.5) * 0.1 + 0.2 = 0.25, and AiPower 100 gives
+            // the floor of 0.2.
+            _aiMistakeRate = (1 - GamePlayManager.AiPower / 100f) * FirebaseController.DefaultAiMistakeRate + FirebaseController.MinAiMistakeRate;
             // Used by the former crossing method. AiPower 50 gives 0.5.
             _formerAiMistakeRate = (1 - GamePlayManager.AiPower / 100f);
 
@@ -79,9 +80,9 @@ namespace AI
             };
             onStageCompleted += (_) =>
             {
-                _aiMistakeRate = (1 - GamePlayManager.AiPower / 100f) * DefaultAiMistakeRate + MinAiMistakeRate;
+                _aiMistakeRate = (1 - GamePlayManager.AiPower / 100f) * FirebaseController.DefaultAiMistakeRate + FirebaseController.MinAiMistakeRate;
                 _formerAiMistakeRate = (1 - GamePlayManager.AiPower / 100f);
-                Debug.Log($"Ai Mistake Rate = {_aiMistakeRate}, Default Mistake Rate = {DefaultAiMistakeRate}, MinAiMistakeRate = {MinAiMistakeRate}");
+                Debug.Log($"Ai Mistake Rate = {_aiMistakeRate}, Default Mistake Rate = {FirebaseController.DefaultAiMistakeRate}, MinAiMistakeRate = {FirebaseController.MinAiMistakeRate}");
             };
         }
 
