@@ -148,16 +148,16 @@ public class RaceTests
         var ai = Start().ais[0];
         var dances = new HashSet<int>();
         var looks = new HashSet<object>();
-        for (int i = 0; i < 200; i++)
+        for (int i = 0; i < 1000; i++)
         {
             ai.GenerateRandomAnimation();
             dances.Add(ai.FinishAnimationId);
-            if (i == 100) PlayerPrefs.SetInt("CurrentSeason", 3);
+            if (i == 900) PlayerPrefs.SetInt("CurrentSeason", 3);
             ai.GenerateRandomSkin();
             ai.GenerateRandomCharType();
             looks.Add(ai.SelectedCharacter.meshRenderer.sharedMaterial.mainTexture);
             looks.Add(ai.SelectedCharacter.characterId);
-            Assert.True(i >= 100 || !looks.Overlaps(ai.skins));
+            Assert.True(i >= 900 || !looks.Overlaps(ai.skins) && !looks.Contains(1), $"roll {i}");
         }
         Assert.Equal(Enumerable.Range(0, 10), dances.OrderBy(d => d));
         Assert.Contains(1, looks);

@@ -276,9 +276,7 @@ namespace AI
         public void GenerateRandomCharType()
         {
             var newCharRate = Random.Range(0, 100);
-            // Rolls 0 to 99 with <=, so GetRandomize() 20 picks a random character on 21 rolls in
-            // 100. Otherwise the id is 0.
-            var charId = newCharRate <= GetRandomize() ? characters.RandomItem().characterId : 0;
+            var charId = newCharRate < GetRandomize() ? characters.RandomItem().characterId : 0;
             SetCharacterType(charId);
         }
 
