@@ -12,8 +12,7 @@ public class AppExit : MonoBehaviour {
     // Update is called once per frame
     void Update () {
 
-        // GetKey is true on every held frame, so the exit call repeats while the key stays down.
-        if (Input.GetKey (KeyCode.Escape) || Input.GetKey (KeyCode.Home) || Input.GetKey (KeyCode.Menu)) {
+        if (Input.GetKeyDown (KeyCode.Escape) || Input.GetKeyDown (KeyCode.Home) || Input.GetKeyDown (KeyCode.Menu)) {
             
             VivoAdAndroid.ExitvivoPay ();
 

@@ -197,6 +197,9 @@ public class AdTests
             Input.SetKey(key, true);
             Engine.Step();
             Assert.True(Application.QuitRequested, key.ToString());
+            Application.QuitRequested = false;
+            Engine.Run(0.1f); // held: one exit call per press
+            Assert.False(Application.QuitRequested, key.ToString());
             Input.SetKey(key, false);
         }
     }
