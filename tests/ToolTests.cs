@@ -73,12 +73,15 @@ public class ToolTests
     [Fact]
     public void IncrementalRotationCarriesOnAndWrapsBy360()
     {
-        var d = new AnimationData { animationType = AnimationType.Rotate, destValue = new Vector3(0, 90, 0), incremental = true };
+        var d = new AnimationData { animationType = AnimationType.Rotate, destValue = new Vector3(0, 90, 0), incremental = true, delayOnFinish = 0.2f };
         var a = Tween(LoopType.Loop, d);
+        StepUntilEnds(1);
+        for (int f = 0; f < 11; f++, Engine.Step()) // the finishing frame and the end delay
+            Assert.Equal(90f, a.transform.localEulerAngles.y, 3);
         StepUntilEnds(2);
         Assert.Equal(180f, a.transform.localEulerAngles.y, 3);
-        Assert.Equal(new Vector3(0, 270, 0), d.destValue);
         StepUntilEnds(4);
+        Engine.Run(0.3f);
         Assert.Equal((Vector3.zero, new Vector3(0, 90, 0), 4), (d.startValue, d.destValue, steps));
     }
 
@@ -90,6 +93,8 @@ public class ToolTests
         var a = Tween(LoopType.Once, new AnimationData { destValue = Vector3.right, useDestValueAsDelta = true },
             new AnimationData { animationType = AnimationType.Scale, localSpace = false, startValue = Vector3.one * 2, destValue = Vector3.one * 4 });
         a.animatePhysics = true;
+        int atEnd = 0;
+        a.OnAnimationStep(1f, i => atEnd++);
         a.transform.SetParent(parent.transform);
         a.transform.localPosition = Vector3.up;
         Engine.Run(0.5f);
@@ -97,6 +102,8 @@ public class ToolTests
         Engine.Run(1f);
         var rb = a.GetComponent<Rigidbody>();
         Assert.True(rb.isKinematic && !rb.useGravity && new Vector3(2, 2, 0) == a.transform.position && Vector3.one * 2 == a.transform.localScale);
+        Engine.Run(1f); // a Once tween finishes once and stays at its end pose
+        Assert.True(new Vector3(2, 2, 0) == a.transform.position && (ends, atEnd) == (1, 2));
     }
 
     [Fact]
@@ -195,6 +202,10 @@ public class ToolTests
         shake.StopShaking();
         Engine.Run(0.1f);
         Assert.True(!shake.IsActive && rest == shake.transform.localPosition);
+        shake.transform.localPosition = Vector3.one; // moved after the stop: the new resting position
+        shake.ShakeTrigger(0.2f, 0.5f);
+        Engine.Run(0.3f);
+        Assert.Equal(Vector3.one, shake.transform.localPosition);
     }
 
     [Fact]

@@ -228,9 +228,9 @@ namespace ToolScripts
                     _animState = AnimState.Running;
                     break;
                 case AnimState.Finished:
-                    // Holds the end pose for delayOnFinish, then runs back to 0 (ping-pong) or goes
-                    // back to the start state.
-                    if (_currentDelayTime < delayOnFinish)
+                    // Holds the end pose for delayOnFinish (for good with Once), then runs back to 0
+                    // (ping-pong) or starts the next run.
+                    if (_currentDelayTime < delayOnFinish || _baseScript.loopType == LoopType.Once)
                     {
                         _currentDelayTime += timeDelta;
                         UpdateAnimation(_baseScript.animationCurve.Evaluate(1));
@@ -238,6 +238,17 @@ namespace ToolScripts
                     }
 
                     _currentDelayTime = 0;
+                    if (destAnimTime != 0)
+                    {
+                        _animTime = 0;
+                        if (incremental)
+                        {
+                            // Carries on from where the last run ended, wrapped by 360: 0→90
+                            // becomes 90→180, then 180→270, then 270→360, then 0→90 again.
+                            startValue = new Vector3(destValue.x % 360, destValue.y % 360, destValue.z % 360);
+                            destValue = startValue + _animDistance;
+                        }
+                    }
                     _animState = destAnimTime != 0 ? AnimState.Started : AnimState.Running;
                     break;
                 default:
@@ -269,8 +280,6 @@ namespace ToolScripts
         {
             onAnimationFinished?.Invoke();
 
-            if (_baseScript.loopType == LoopType.Once)
-                return;
             if (_baseScript.loopType == LoopType.PingPong)
             {
                 // Flips the target. Reaching 1 heads back to 0 after the end delay, and reaching 0
@@ -280,15 +289,9 @@ namespace ToolScripts
             }
             else
             {
-                _animTime = 0;
+                // Once and Loop hold the pose just reached; a loop starts its next run after the
+                // end delay.
                 _animState = AnimState.Finished;
-                if (incremental)
-                {
-                    // Carries on from where the last run ended, wrapped by 360: 0→90 becomes
-                    // 90→180, then 180→270, then 270→360, then 0→90 again.
-                    startValue = new Vector3(destValue.x % 360, destValue.y % 360, destValue.z % 360);
-                    destValue = startValue + _animDistance;
-                }
             }
         }
 

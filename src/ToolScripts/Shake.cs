@@ -51,6 +51,7 @@ namespace ToolScripts
             _time = 0;
             _intensity = 0;
             StopAllCoroutines();
+            _activeShakeCoroutine = null;
             transform.localPosition = _defaultPosition;
         }
 
