@@ -140,6 +140,8 @@ public class RaceTests
             Assert.Equal(3, new HashSet<Texture>(worn).Count);
             s.ais.ForEach(a => a.GenerateRandomSkin());
         }
+        s.ais[0].colors = new List<Texture> { shirt }; // no free colour: the pick ends
+        Assert.True(System.Threading.Tasks.Task.Run(s.ais[0].GenerateRandomSkin).Wait(2000));
     }
 
     [Fact]

@@ -250,14 +250,14 @@ namespace AI
             // Releasing the old texture first lets this opponent pick it again.
             if (_currentSkin) TexturesInUse.Remove(_currentSkin);
             // Retries until the texture is used neither by another opponent nor as the player's
-            // current shirt.
+            // current shirt. When the list holds no such texture, the last pick is kept.
             do
             {
                 if (useColorOrSkins)
                     _currentSkin = skins.RandomItem();
                 else
                     _currentSkin = colors.RandomItem();
-            } while (!IsTextureAvailableToUse(_currentSkin));
+            } while (!IsTextureAvailableToUse(_currentSkin) && (useColorOrSkins ? skins : colors).Exists(IsTextureAvailableToUse));
 
             TexturesInUse.Add(_currentSkin);
             SetCharacterTexture(_currentSkin);
