@@ -274,9 +274,14 @@ public class ToolTests
         root.SetActive(true);
         var heard = new List<Collider>();
         listener.onTriggerEnter = heard.Add;
+        var own = Go("own", null, Vector3.forward * 8);
+        own.AddComponent<BoxCollider>().isTrigger = true;
+        var ownHeard = new List<Collider>();
+        own.AddComponent<ColliderListener>().onTriggerEnter = ownHeard.Add;
         var mover = Mover();
-        Engine.Run(0.5f);
+        Engine.Run(1f);
         Assert.Equal(new[] { mover.GetComponent<Collider>() }, heard);
+        Assert.Equal(heard, ownHeard); // its own collider is heard once
     }
 
     [Fact]

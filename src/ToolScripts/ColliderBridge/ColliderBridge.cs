@@ -63,6 +63,8 @@ namespace ToolScripts.ColliderBridge
             colliders = GetComponentsInChildren<Collider>();
             foreach (var collider in colliders)
             {
+                // Unity already messages this object about its own colliders.
+                if (collider.gameObject == gameObject) continue;
                 // Reuses an existing bridge so several listeners can share one collider.
                 var cb = collider.gameObject.GetComponent<ColliderBridge>();
                 if (!cb)
