@@ -185,6 +185,10 @@ public class ToolTests
         Assert.InRange(Vector3.Distance(rest, shake.transform.localPosition), 0.01f, 0.501f);
         Engine.Run(0.2f);
         Assert.True(done == 1 && !shake.IsActive && rest == shake.transform.localPosition);
+        Time.timeScale = 0; // paused: the shake runs on unscaled time
+        shake.ShakeTrigger(0.1f, 0.5f, () => done++);
+        Engine.Run(0.2f);
+        Assert.True(done == 2 && rest == shake.transform.localPosition);
     }
 
     [Fact]

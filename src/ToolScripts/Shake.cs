@@ -71,7 +71,7 @@ namespace ToolScripts
                 do
                 {
                     yield return null;
-                    currentMovementTime += Time.deltaTime;
+                    currentMovementTime += Time.unscaledDeltaTime;
                     transform.localPosition =
                         Vector3.Lerp(currentPosition, destPosition, currentMovementTime / singleMovementTime);
                 } while (singleMovementTime > currentMovementTime);
