@@ -160,9 +160,10 @@ public class AnimController : MonoBehaviour
 
   IEnumerator DisableRigids()
   {
-    // In a bonus level the pelvis is hidden after 4 seconds; other levels keep it until reset.
+    // In a bonus level the pelvis is hidden after 4 seconds unless the actor was respawned; other
+    // levels keep it until reset.
     yield return new WaitForSeconds(4);
-    if (LevelManager.Instance.CurrentLevel.levelType == LevelType.BonusLevel)
+    if (isRagdollActive && LevelManager.Instance.CurrentLevel.levelType == LevelType.BonusLevel)
       pelvis.gameObject.gameObject.SetActive(false);
   }
 

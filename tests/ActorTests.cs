@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Anims;
+using DataScripts;
+using LevelsVisuals;
 using Play;
 using UnityEngine;
 using Xunit;
@@ -70,6 +72,7 @@ public class ActorTests
     {
         var (p, ac) = Player();
         var animator = p.SelectedCharacter.Animator;
+        LevelManager.Instance.CurrentLevel.levelType = LevelType.BonusLevel;
         ac.AddRagdollForce(Vector3.up * 10);
         ac.AddRagdollForce(Vector3.right * 10);
         Engine.Step();
@@ -84,6 +87,8 @@ public class ActorTests
         Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Idle"));
         Assert.Equal(1f, animator.GetLayerWeight(ac.currentAnim.layerIndex));
         Assert.Equal(0f, animator.GetLayerWeight(0));
+        Engine.Run(4.1f);
+        Assert.True(ac.pelvis.gameObject.activeSelf); // respawned before the bonus level hides it
     }
 
     [Fact]
