@@ -60,7 +60,7 @@ using UnityEngine;
 
             while (timer > 0)
             {
-                transform.parent.position = Vector3.Lerp (transform.position, nextPosition, Time.deltaTime * 5);
+                transform.parent.position = Vector3.Lerp (transform.parent.position, nextPosition, Time.deltaTime * 5);
                 timer -= Time.deltaTime;
                 yield return new WaitForEndOfFrame ();
             }   

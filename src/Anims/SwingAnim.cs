@@ -180,7 +180,7 @@ namespace Anims
             var jumpPosition = transform.parent.forward * 1.0f + Vector3.up;
             // Force is (forward + up) * 36, a 45-degree push when forward is horizontal.
             rigid.AddForce(jumpPosition * 36f);
-            while (swingState != SwingState.OnSwing)
+            while (swingState == SwingState.Jumping || swingState == SwingState.Falling)
             {
                 if (transform.position.y < _safePosition && swingState == SwingState.Jumping)
                 {
@@ -229,7 +229,7 @@ namespace Anims
             var die = false;
             var jumpPosition = transform.parent.forward * 1.0f + Vector3.up;
             rigid.AddForce(jumpPosition * 30f);
-            while (swingState != SwingState.Grounded)
+            while (swingState == SwingState.Falling)
             {
                 // Death line is 0.75 below take-off. The die flag keeps Die from starting more
                 // than once.
