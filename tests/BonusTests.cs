@@ -42,13 +42,13 @@ public class BonusTests
         Assert.True(s.gamePlayManager.isGameStarted);
         var start = s.player.transform.position;
         s.bonusActors[1].Fail(Vector3.up);
-        Assert.Equal(BonucActor.ActorState.died, crowd[1].playerState);
+        Assert.Equal(BonusActor.ActorState.died, crowd[1].playerState);
         Engine.Run(0.5f);
         Assert.True(s.bonusActors[0].CurrentDistanceInStage > 0f);
         Assert.Equal(start, s.player.transform.position);
         Engine.Run(8f);
         Assert.True(ui.bonusCompletedUi.gameObject.activeSelf);
-        Assert.Equal(4, crowd.Count(a => a.playerState == BonucActor.ActorState.success));
+        Assert.Equal(4, crowd.Count(a => a.playerState == BonusActor.ActorState.success));
         Assert.Equal("+28", ui.bonusCompletedUi.goldText.text);
         Assert.Equal(33, GameManager.Instance.GoldCount);
 

@@ -13,7 +13,7 @@ namespace LevelsVisuals
         public static PositionFinder instance;
 
         public BonusLevelCharactersController charactersController;
-        public List<BonucActor> actors = new List<BonucActor>();
+        public List<BonusActor> actors = new List<BonusActor>();
 
         private void Awake()
         {
@@ -44,25 +44,25 @@ namespace LevelsVisuals
                 actor.SetCharacterType(0);
                 actor.SetVisible(true);
                 actor.ResetToLevelStart();
-                actors.Add(new BonucActor(actor.gameObject));
+                actors.Add(new BonusActor(actor.gameObject));
             }
         }
 
         public void OnTouchMoved()
         {
-            foreach (BonucActor bonucActor in actors)
+            foreach (BonusActor bonusActor in actors)
             {
-                ActorControllerBase actor = bonucActor.actor;
-                if (!IsRunning(bonucActor) || !actor.IsActive)
+                ActorControllerBase actor = bonusActor.actor;
+                if (!IsRunning(bonusActor) || !actor.IsActive)
                 {
                     continue;
                 }
 
-                bonucActor.playerState = BonucActor.ActorState.moving;
+                bonusActor.playerState = BonusActor.ActorState.moving;
                 actor.Move(actor.CurrentStage.EvaluateMovementVector(actor));
                 if (actor.IsLevelCompleted)
                 {
-                    bonucActor.playerState = BonucActor.ActorState.success;
+                    bonusActor.playerState = BonusActor.ActorState.success;
                 }
             }
 
@@ -71,12 +71,12 @@ namespace LevelsVisuals
 
         public void OnTouchEnded()
         {
-            foreach (BonucActor bonucActor in actors)
+            foreach (BonusActor bonusActor in actors)
             {
-                if (bonucActor.playerState == BonucActor.ActorState.moving)
+                if (bonusActor.playerState == BonusActor.ActorState.moving)
                 {
-                    bonucActor.actor.StopActor();
-                    bonucActor.playerState = BonucActor.ActorState.waiting;
+                    bonusActor.actor.StopActor();
+                    bonusActor.playerState = BonusActor.ActorState.waiting;
                 }
             }
 
@@ -89,11 +89,11 @@ namespace LevelsVisuals
         public int GetCurrentStageIndex()
         {
             int index = 0;
-            foreach (BonucActor bonucActor in actors)
+            foreach (BonusActor bonusActor in actors)
             {
-                if (bonucActor.playerState != BonucActor.ActorState.died)
+                if (bonusActor.playerState != BonusActor.ActorState.died)
                 {
-                    index = Mathf.Max(index, bonucActor.actor.CurrentStageIndex);
+                    index = Mathf.Max(index, bonusActor.actor.CurrentStageIndex);
                 }
             }
 
@@ -103,21 +103,21 @@ namespace LevelsVisuals
         public void SetDiePlayer(AnimController animController)
         {
             ActorControllerBase owner = animController.GetComponentInParent<ActorControllerBase>();
-            BonucActor bonucActor = actors.Find(a => a.actor == owner);
-            if (bonucActor == null || !IsRunning(bonucActor))
+            BonusActor bonusActor = actors.Find(a => a.actor == owner);
+            if (bonusActor == null || !IsRunning(bonusActor))
             {
                 return;
             }
 
-            bonucActor.playerState = BonucActor.ActorState.died;
+            bonusActor.playerState = BonusActor.ActorState.died;
             Debug.Log($"{owner.name} died");
             CheckCompleted();
         }
 
-        private static bool IsRunning(BonucActor bonucActor)
+        private static bool IsRunning(BonusActor bonusActor)
         {
-            return bonucActor.playerState == BonucActor.ActorState.waiting ||
-                   bonucActor.playerState == BonucActor.ActorState.moving;
+            return bonusActor.playerState == BonusActor.ActorState.waiting ||
+                   bonusActor.playerState == BonusActor.ActorState.moving;
         }
 
         private void CheckCompleted()
@@ -127,7 +127,7 @@ namespace LevelsVisuals
                 return;
             }
 
-            GamePlayManager.Instance.CompleteBonusLevel(actors.FindAll(a => a.playerState == BonucActor.ActorState.success).Count);
+            GamePlayManager.Instance.CompleteBonusLevel(actors.FindAll(a => a.playerState == BonusActor.ActorState.success).Count);
         }
     }
 }

@@ -6,7 +6,7 @@ using UnityEngine;
     /// object, or those fields are null.
     /// </summary>
     [Serializable]
-    public class BonucActor
+    public class BonusActor
     {
         public enum ActorState
         {
@@ -23,7 +23,7 @@ using UnityEngine;
         public ActorCollision actorCollision;
         public ActorControllerBase actor;
         public Vector3 targetPosition;
-        public BonucActor(GameObject player)
+        public BonusActor(GameObject player)
         {
             this.player = player;
             playerState = ActorState.waiting;
