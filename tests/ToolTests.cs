@@ -3,7 +3,7 @@ using System.Linq;
 using ToolScripts;
 using ToolScripts.ColliderBridge;
 using ToolScripts.Explosion3D;
-using ToolScripts.Extentions;
+using ToolScripts.Extensions;
 using UnityEngine;
 using Xunit;
 

@@ -1,7 +1,7 @@
 using DataScripts;
 using GameUI;
 using System.Collections.Generic;
-using ToolScripts.Extentions;
+using ToolScripts.Extensions;
 using UnityEngine;
 using System.Collections;
 using Anims;

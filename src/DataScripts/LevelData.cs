@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ToolScripts.Extentions;
+using ToolScripts.Extensions;
 using UnityEngine;
 
 namespace DataScripts

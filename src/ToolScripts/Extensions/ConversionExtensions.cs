@@ -1,8 +1,8 @@
 using UnityEngine;
 
-namespace ToolScripts.Extentions
+namespace ToolScripts.Extensions
 {
-    public static class ConversionExtentions
+    public static class ConversionExtensions
     {
         /// <summary>
         /// Only ScreenSpaceCamera canvases are handled; others log an error and return zero. The

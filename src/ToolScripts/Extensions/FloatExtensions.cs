@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace ToolScripts.Extentions
+namespace ToolScripts.Extensions
 {
     public static class FloatExtensions
     {

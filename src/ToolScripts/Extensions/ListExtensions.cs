@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
-namespace ToolScripts.Extentions
+namespace ToolScripts.Extensions
 {
-    public static class ListExtentions
+    public static class ListExtensions
     {
         /// <summary>
         /// Picks uniformly over all items. An empty list throws, because index 0 does not exist.
