@@ -4,7 +4,7 @@ public class Announcementcontrol : MonoBehaviour {
 
 	void Start () {
         // The static counter is shared, so only the first banner per session shows.
-        if (GameUI.UiManager.num>=1)
+        if (GameUI.UiManager.announcementCount>=1)
         {
             this.gameObject.SetActive(false);
         }
@@ -12,7 +12,7 @@ public class Announcementcontrol : MonoBehaviour {
         {
             this.gameObject.GetComponent<UnityEngine.UI.Image>().enabled = true;
         }
-        GameUI.UiManager.num++;
+        GameUI.UiManager.announcementCount++;
         // Removed after 3 seconds, shown or not.
         Destroy(this.gameObject, 3f);
 

@@ -213,7 +213,7 @@ public class FlowTests
     [Fact]
     public void AnnouncementShowsOncePerSessionAndGoesAfterThreeSeconds()
     {
-        UiManager.num = 0;
+        UiManager.announcementCount = 0;
         GameObject Banner()
         {
             var go = new GameObject("Banner");

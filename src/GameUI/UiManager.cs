@@ -5,7 +5,7 @@ namespace GameUI
 {
     public class UiManager : MonoBehaviour
     {
-        public static int num;
+        public static int announcementCount;
         public Camera uiCamera;
         private List<UiPanelBase> _uiPanels;
 
