@@ -243,9 +243,9 @@ namespace AI
 
         public void GenerateRandomSkin()
         {
-            // Chooses skins with a chance of GetRandomize() percent, e.g. 20 means rolls 0 to 19.
+            // Chooses skins with a chance of GetSeasonalChance() percent, e.g. 20 means rolls 0 to 19.
             // At 0 it always uses colors.
-            var useColorOrSkins = GetRandomize() > Random.Range(0, 100);
+            var useSkins = GetSeasonalChance() > Random.Range(0, 100);
             
             // Releasing the old texture first lets this opponent pick it again.
             if (_currentSkin) TexturesInUse.Remove(_currentSkin);
@@ -253,11 +253,11 @@ namespace AI
             // current shirt. When the list holds no such texture, the last pick is kept.
             do
             {
-                if (useColorOrSkins)
+                if (useSkins)
                     _currentSkin = skins.RandomItem();
                 else
                     _currentSkin = colors.RandomItem();
-            } while (!IsTextureAvailableToUse(_currentSkin) && (useColorOrSkins ? skins : colors).Exists(IsTextureAvailableToUse));
+            } while (!IsTextureAvailableToUse(_currentSkin) && (useSkins ? skins : colors).Exists(IsTextureAvailableToUse));
 
             TexturesInUse.Add(_currentSkin);
             SetCharacterTexture(_currentSkin);
@@ -276,7 +276,7 @@ namespace AI
         public void GenerateRandomCharType()
         {
             var newCharRate = Random.Range(0, 100);
-            var charId = newCharRate < GetRandomize() ? characters.RandomItem().characterId : 0;
+            var charId = newCharRate < GetSeasonalChance() ? characters.RandomItem().characterId : 0;
             SetCharacterType(charId);
         }
 
@@ -291,7 +291,7 @@ namespace AI
         /// <summary>
         /// Percent chance by season: 0 below season 3, then 10, 15 and 20, and 25 from season 6 on.
         /// </summary>
-        private static int GetRandomize()
+        private static int GetSeasonalChance()
         {
             int season = SeasonManager.CurrentSeason;
             if (season < 3)

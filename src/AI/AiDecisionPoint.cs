@@ -75,11 +75,11 @@ namespace AI
             if (instantly)
                 return distance < interval;
 
-            var tenFrames = mistakeValue / Time.deltaTime;//how many frames fit into the interval
+            var framesInInterval = mistakeValue / Time.deltaTime;//how many frames fit into the interval
             // Chance per call is distanceRatio * deltaTime / mistakeValue, and it is never met
             // outside mistakeValue. E.g. mistakeValue 0.15 at 60 fps gives 1 in 9 at the centre.
             var distanceRatio = 1 - distance / mistakeValue;
-            return UnityEngine.Random.Range(0f, 1f) < (distanceRatio / tenFrames);
+            return UnityEngine.Random.Range(0f, 1f) < (distanceRatio / framesInInterval);
         }
 
         /// <summary>
@@ -91,28 +91,28 @@ namespace AI
             var time = _stage.GetCurrentAnimTime();
             var distance = 10000f;
             var closest = -1;
-            for (var ind = 0; ind < properTimeIntervalToMove.Count; ind++)
+            for (var index = 0; index < properTimeIntervalToMove.Count; index++)
             {
-                var i = properTimeIntervalToMove[ind];
-                if (i.x > time)
+                var timeInterval = properTimeIntervalToMove[index];
+                if (timeInterval.x > time)
                 {
-                    var newDistance = i.x - time;
+                    var newDistance = timeInterval.x - time;
                     if (newDistance < distance)
                     {
                         distance = newDistance;
-                        closest = ind;
+                        closest = index;
                     }
                 }
-                else if (i.y < time)
+                else if (timeInterval.y < time)
                 {
-                    var newDistance = time - i.y;
+                    var newDistance = time - timeInterval.y;
                     if (newDistance < distance)
                     {
                         distance = newDistance;
-                        closest = ind;
+                        closest = index;
                     }
                 }
-                else return ind;
+                else return index;
             }
 
             return closest;
