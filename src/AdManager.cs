@@ -131,11 +131,11 @@ public class AdManager : MonoBehaviour
     }
     void Start()
     {        
-        MoPubBase.SdkConfiguration adUnitIdObj;
+        MoPubBase.SdkConfiguration sdkConfiguration;
 
-        adUnitIdObj = new MoPubBase.SdkConfiguration();
-        adUnitIdObj.AdUnitId = _interstitialAdUnits[0];
-        MoPubAndroid.InitializeSdk(adUnitIdObj);
+        sdkConfiguration = new MoPubBase.SdkConfiguration();
+        sdkConfiguration.AdUnitId = _interstitialAdUnits[0];
+        MoPubAndroid.InitializeSdk(sdkConfiguration);
         // Resets the static cooldown to the remote value, dropping any growth still held in the
         // static field.
         interstitialCooldown = FirebaseController.InterstitialCooldown;
@@ -189,8 +189,8 @@ public class AdManager : MonoBehaviour
         // Treats the banner height as density-independent units at 160 dpi. For example, 50 at 480
         // dpi gives 50 * 3 = 150 px. Unity reports 0 dpi when it cannot tell, which gives 0 here.
         // The cast truncates.
-        float heightDpi = Screen.dpi / 160;
-        return (int) (bannerHeight * heightDpi);
+        float dpiScale = Screen.dpi / 160;
+        return (int) (bannerHeight * dpiScale);
     }
 
     private void OnAdLoadedEvent(string adUnitId, float height)
@@ -217,15 +217,15 @@ public class AdManager : MonoBehaviour
 
             // Adds the bottom safe-area inset so the backdrop also covers the area below the
             // banner.
-            float toppass= CalculateBannerHeight(height)+Screen.safeArea.yMin;
+            float backdropPixels= CalculateBannerHeight(height)+Screen.safeArea.yMin;
 
             // Converts pixels to units of a 1920-high reference canvas. For example, 150 px on a
             // 2400 px screen gives 1920 * 150 / 2400 = 120 units.
-            var diffy = 1920f * toppass / Screen.height;
-            bannerBackgroundGo.rectTransform.sizeDelta = new Vector2(0, diffy);
+            var backdropHeight = 1920f * backdropPixels / Screen.height;
+            bannerBackgroundGo.rectTransform.sizeDelta = new Vector2(0, backdropHeight);
             // The rect's centre is moved up by half its height, so with a centred pivot its lower
             // edge sits on the anchor line.
-            bannerBackgroundGo.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(0,diffy/ 2, 0);
+            bannerBackgroundGo.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(0,backdropHeight/ 2, 0);
         }
     }
 

@@ -29,7 +29,7 @@ public class AnimController : MonoBehaviour
   [SerializeField] private CapsuleCollider innerCapsule;
   private ActorControllerBase actor;
   private Vector3 _lastMovementDirection;
-  private bool isStoping;
+  private bool isStopping;
   private const int LAYERCOUNT = 10;
 
   private void Awake()
@@ -48,13 +48,13 @@ public class AnimController : MonoBehaviour
 
   void Update()
   {
-    if (isStoping)
+    if (isStopping)
     {
       currentAnim.Stop();
     }
   }
 
-  #region MoveSystermFunctions
+  #region MoveSystemFunctions
 
   public void Move(MovementData movementData, ActorControllerBase actor)
   {
@@ -73,7 +73,7 @@ public class AnimController : MonoBehaviour
       return;
     }
 
-    isStoping = false;
+    isStopping = false;
 
     currentAnim.Move();
     if (currentAnim.forward > 0)
@@ -150,7 +150,7 @@ public class AnimController : MonoBehaviour
   {
     SetInnerState(false);
     ragdollStartPosition = transform.position;
-    pelvis.gameObject.gameObject.SetActive(true);
+    pelvis.gameObject.SetActive(true);
     ragdollUtility.EnableRagdoll();
     // The force is scaled to 55% and applied as a velocity change, so pelvis mass does not matter.
     pelvis.AddForce(force * .55f, ForceMode.VelocityChange);
@@ -164,7 +164,7 @@ public class AnimController : MonoBehaviour
     // levels keep it until reset.
     yield return new WaitForSeconds(4);
     if (isRagdollActive && LevelManager.Instance.CurrentLevel.levelType == LevelType.BonusLevel)
-      pelvis.gameObject.gameObject.SetActive(false);
+      pelvis.gameObject.SetActive(false);
   }
 
   public void UpdateForward(float forward)
@@ -175,7 +175,7 @@ public class AnimController : MonoBehaviour
   void DisableRagdoll()
   {
     GetComponent<CharacterBase>().ResetPlayer();
-    pelvis.gameObject.gameObject.SetActive(true);
+    pelvis.gameObject.SetActive(true);
     pelvis.transform.localPosition = pelvisLocalPosition;
     ragdollUtility.DisableRagdoll();
     isRagdollActive = false;
@@ -191,7 +191,7 @@ public class AnimController : MonoBehaviour
 
   public void Stop()
   {
-    isStoping = true;
+    isStopping = true;
   }
 
   /// <summary>

@@ -39,7 +39,7 @@ public abstract class AnimationBase : MonoBehaviour
 
     public abstract void StartAnim();
 
-    public abstract void EndAnim(bool resetFoward);
+    public abstract void EndAnim(bool resetForward);
 
     public IEnumerator ChangeAnim()
     {

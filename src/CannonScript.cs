@@ -87,11 +87,11 @@ public class CannonScript : MonoBehaviour
   {
     for (int i = 0; i < crackSprites.Count; i++)
     {
-      float startTime = _crackSpritesAnimSteps[i];
-      if (startTime < 0 || startTime >= 1)
+      float previousStep = _crackSpritesAnimSteps[i];
+      if (previousStep < 0 || previousStep >= 1)
         continue;
 
-      float step = Mathf.Clamp(startTime + Time.deltaTime * .75f, 0, 1);
+      float step = Mathf.Clamp(previousStep + Time.deltaTime * .75f, 0, 1);
       SpriteRenderer crackSprite = crackSprites[i];
       Color crackSpriteColor = Color.white;
       // The formula gives 2 - 2 * step, above 1 until step reaches 0.5, so the crack stays opaque

@@ -117,7 +117,7 @@ namespace Anims
             StartCoroutine(ChangeAnim());
             StartCoroutine(WaitStart());
 
-            StartCoroutine(Test());
+            StartCoroutine(EaseForwardDown());
         }
 
         private void SetColliders(bool state)
@@ -132,7 +132,7 @@ namespace Anims
         /// Eases Forward down by 0.02 per frame for at most 0.3 seconds, stopping once it reaches
         /// 0.
         /// </summary>
-        private IEnumerator Test()
+        private IEnumerator EaseForwardDown()
         {
             float timer = 0.3f;
             float forwardValue = anim.GetFloat("Forward");
