@@ -15,7 +15,7 @@ public class RaceTests
 {
     public RaceTests() => Engine.Reset();
 
-    internal static T F<T>(object o, string name) =>
+    internal static T Field<T>(object o, string name) =>
         (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
     internal static void Near(Vector3 a, Vector3 b, float eps = 1e-3f) => Assert.True(Vector3.Distance(a, b) < eps, $"{a} != {b}");
@@ -29,7 +29,7 @@ public class RaceTests
         return s;
     }
 
-    static List<AiDecisionPoint> Done(AIController ai) => F<List<AiDecisionPoint>>(ai, "_completedDecisionPoints");
+    static List<AiDecisionPoint> Done(AIController ai) => Field<List<AiDecisionPoint>>(ai, "_completedDecisionPoints");
 
     [Theory, InlineData(0), InlineData(1)]
     public void AiStopsAtDecisionPointAndCrossesInsideTheWindow(int former)
@@ -45,7 +45,7 @@ public class RaceTests
         while (Done(ai).Count == 0 && Time.time < 10)
         {
             Engine.Step();
-            if (!F<bool>(ai, "_waitingObstacle")) continue;
+            if (!Field<bool>(ai, "_waitingObstacle")) continue;
             stops.Add(ai.CurrentDistanceInStage);
             forward = ai.SelectedCharacter.animController.GetForward();
         }
@@ -67,7 +67,7 @@ public class RaceTests
         PlayerPrefs.SetFloat("DefaultAiMistakeRate", 0.2f);
         PlayerPrefs.SetFloat("MinAiMistakeRate", 0.3f);
         var ai = Start().ais[0];
-        var rates = () => (Math.Round(F<float>(ai, "_aiMistakeRate"), 5), Math.Round(F<float>(ai, "_formerAiMistakeRate"), 5));
+        var rates = () => (Math.Round(Field<float>(ai, "_aiMistakeRate"), 5), Math.Round(Field<float>(ai, "_formerAiMistakeRate"), 5));
         Assert.Equal((0.4, 0.5), rates()); // (1 - 0.5) * 0.2 + 0.3
         ai.Fail(Vector3.up);
         Assert.Equal((0.2, 0.25), rates());
